@@ -6,7 +6,7 @@ trap 'rm -rf $t' EXIT
 check() { if "${@:2}"; then ((pass++)); else ((fail++)); echo "FAIL: $1"; fi; }
 # Runs the launcher with HOME at $1 and closes the VALNOLIO message it must show.
 box() { HOME=$1 XDG_DATA_HOME=$1 timeout 30 mono "$exe" "${@:2}" & timeout 30 xdotool search --sync --onlyvisible --name VALNOLIO windowfocus --sync key --window %1 Return; wait $!; }
-run() { HOME=$t XDG_DATA_HOME=$t timeout 30 mono "$exe" "$@" && sleep 1; }
+run() { HOME=$t XDG_DATA_HOME=$t timeout 30 mono "$exe" "$@"; }
 
 run --export-html $t/export.html
 check export cmp -s $t/export.html "$page"
@@ -15,7 +15,8 @@ mkdir -p $t/Microsoft/Edge/Application
 printf '#!/bin/sh\nprintf "%%s\\n" "$@" > %s/args\n' $t > $t/Microsoft/Edge/Application/msedge.exe
 chmod +x $t/Microsoft/Edge/Application/msedge.exe
 app=$t/VALNOLIO/MemoCalculator/app.html
-run
+# Edge is started without waiting, so its recorded switches land a moment later.
+run && sleep 1
 check "start copies the page" cmp -s $app "$page"
 printf -- '--app=file://%s\n--user-data-dir=%s\n--window-size=1360,940\n--no-first-run\n--no-default-browser-check\n' $app ${app%/*}/BrowserData > $t/expected
 check "start opens Edge" cmp $t/args $t/expected
